@@ -68,7 +68,7 @@ namespace LordaTix
                     {
                         if (listView1.SelectedItem is NodeInfo selectedNode)
                         {
-                            mainVm.UpdateNodeChecked(selectedNode);
+                            mainVm.SelectNode(selectedNode);
                             listView1.Items.Refresh();
                         }
                     };
@@ -89,7 +89,7 @@ namespace LordaTix
                         {
                             column.Visibility = Visibility.Visible;
                         }
-                        mainVm.UpdateNodeSuperRouting();
+                        mainVm.ApplyNodeFilterPublic();
                         if (view.FindName("listView1") is DataGrid grid) grid.Items.Refresh();
                     };
 
@@ -103,7 +103,7 @@ namespace LordaTix
                         {
                             column.Visibility = Visibility.Collapsed;
                         }
-                        mainVm.UpdateNodeSuperRouting();
+                        mainVm.ApplyNodeFilterPublic();
                         if (view.FindName("listView1") is DataGrid grid) grid.Items.Refresh();
                     };
                 }
@@ -119,12 +119,12 @@ namespace LordaTix
                         {
                             checkBox.Checked += (s, e) =>
                             {
-                                mainVm.UpdateLines(true);
+                                mainVm.SelectAllNodes(true);
                                 if (view.FindName("listView1") is DataGrid grid) grid.Items.Refresh();
                             };
                             checkBox.Unchecked += (s, e) =>
                             {
-                                mainVm.UpdateLines(false);
+                                mainVm.SelectAllNodes(false);
                                 if (view.FindName("listView1") is DataGrid grid) grid.Items.Refresh();
                             };
                         }
@@ -149,19 +149,19 @@ namespace LordaTix
                 // 版本切换
                 if (view.FindName("v4") is RadioButton v4)
                 {
-                    v4.Checked += (s, e) => mainVm.UpdateVerNodes(LoginConstant.v4);
+                    v4.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v4);
                 }
                 if (view.FindName("v4v6") is RadioButton v4v6)
                 {
-                    v4v6.Checked += (s, e) => mainVm.UpdateVerNodes(LoginConstant.v3);
+                    v4v6.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v3);
                 }
                 if (view.FindName("v5") is RadioButton v5)
                 {
-                    v5.Checked += (s, e) => mainVm.UpdateVerNodes(LoginConstant.v5);
+                    v5.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v5);
                 }
                 if (view.FindName("v6") is RadioButton v6)
                 {
-                    v6.Checked += (s, e) => mainVm.UpdateVerNodes(LoginConstant.v6);
+                    v6.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v6);
                 }
             });
 

@@ -23,6 +23,7 @@ namespace LordaTix.ViewModels
             _messageService = messageService;
             loginModel.LoginBtnCommand = new CommandBase(async () => await LoginBtnCommand());
             loginModel.CloseBtnCommand = new CommandBase(() => Application.Current.Shutdown());
+            loginModel.SafebookCommand = new CommandBase(() => OpenSafebook());
             LoadRememberedLogin();
         }
 

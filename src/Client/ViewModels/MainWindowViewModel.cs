@@ -684,6 +684,14 @@ namespace LordaTix.ViewModels
         }
 
         /// <summary>
+        /// 切换左侧菜单页面
+        /// </summary>
+        public void EnableChange(int index)
+        {
+            mainWindowModel.PageIndex = index;
+        }
+
+        /// <summary>
         /// 退出关闭软件
         /// </summary>
         public async Task CloseWindow()
@@ -718,7 +726,7 @@ namespace LordaTix.ViewModels
         /// </summary>
         private void OnPropertyChanged(object? s, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(MainWindowModel.SearchText))
+            if (e.PropertyName == nameof(MainWindowModel.SearchText) || e.PropertyName == nameof(MainWindowModel.HybridMode))
             {
                 ApplyNodeFilter();
             }

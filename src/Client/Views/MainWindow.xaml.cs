@@ -68,7 +68,7 @@ namespace LordaTix.Views
                 notifyIcon.Visible = false;
                 if (this.DataContext is MainWindowViewModel vm)
                 {
-                    vm.Exit().Wait();
+                    vm.CloseWindow().Wait();
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace LordaTix.Views
         {
             if (this.DataContext is MainWindowViewModel vm && dataGrid.SelectedItem is NodeInfo selectedNode)
             {
-                vm.ToggleSelect(selectedNode);
+                vm.SelectNode(selectedNode);
                 dataGrid.Items.Refresh();
             }
         }
@@ -123,7 +123,7 @@ namespace LordaTix.Views
                         node.Checked = false;
                     }
                 }
-                vm.ToggleVisibility();
+                vm.ApplyNodeFilterPublic();
                 dataGrid.Items.Refresh();
             }
         }
@@ -132,7 +132,7 @@ namespace LordaTix.Views
         {
             if (sender is CheckBox checkBox && this.DataContext is MainWindowViewModel vm)
             {
-                vm.ToggleSelect(checkBox.IsChecked == true);
+                vm.SelectAllNodes(checkBox.IsChecked == true);
                 dataGrid.Items.Refresh();
             }
         }
