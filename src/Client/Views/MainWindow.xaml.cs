@@ -183,6 +183,14 @@ namespace LordaTix.Views
             }
         }
 
+        private void DialType_RadioButton(object sender, RoutedEventArgs e)
+        {
+            if (sender is RadioButton radioButton && this.DataContext is MainWindowViewModel vm)
+            {
+                vm.SetHybridMode((string)radioButton.Tag);
+            }
+        }
+
         private void dataGrid_Btn_Click(object sender, RoutedEventArgs e)
         {
         }

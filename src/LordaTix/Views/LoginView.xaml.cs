@@ -41,5 +41,10 @@ namespace LordaTix.Views
                 };
             }
         }
+
+        private void MinimizeButton_Click(object sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState.Minimized;
+        }
     }
 }
