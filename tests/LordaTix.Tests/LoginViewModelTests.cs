@@ -27,12 +27,12 @@ namespace LordaTix.Tests
         {
             EncryptUtils utils = new EncryptUtils();
             File.WriteAllText(AppConfig.Instance.loginInfoPath,
-                utils.cpass_encode(utils.cpass_encode("张三@mail.com,密码pass", SolraVoString.encrypt_key3), SolraVoString.encrypt_key3));
+                utils.cpass_encode(utils.cpass_encode("张三@mail.com,密码,pass", SolraVoString.encrypt_key3), SolraVoString.encrypt_key3));
 
             var model = new LoginViewModel(new MessageService()).loginModel;
 
             Assert.Equal("张三@mail.com", model.Username);
-            Assert.Equal("密码pass", model.Password);
+            Assert.Equal("密码,pass", model.Password);
             Assert.True(model.RememberMe);
             Assert.True(model.Safebook);
         }

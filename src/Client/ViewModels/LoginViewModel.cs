@@ -34,7 +34,7 @@ namespace LordaTix.ViewModels
                 string content = File.ReadAllText(AppConfig.Instance.loginInfoPath);
                 EncryptUtils util = new EncryptUtils();
                 content = util.cpass_decode(util.cpass_decode(content, SolraVoString.encrypt_key3), SolraVoString.encrypt_key3);
-                string[] data = content.Split(',');
+                string[] data = content.Split(',', 2);
                 if (data.Length == 2)
                 {
                     loginModel.Username = data[0];
