@@ -149,19 +149,19 @@ namespace LordaTix
                 // 版本切换
                 if (view.FindName("v4") is RadioButton v4)
                 {
-                    v4.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v4);
+                    v4.Checked += (s, e) => mainVm.SetDialType(LoginConstant.v4);
                 }
                 if (view.FindName("v4v6") is RadioButton v4v6)
                 {
-                    v4v6.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v3);
+                    v4v6.Checked += (s, e) => mainVm.SetDialType(LoginConstant.v3);
                 }
                 if (view.FindName("v5") is RadioButton v5)
                 {
-                    v5.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v5);
+                    v5.Checked += (s, e) => mainVm.SetDialType(LoginConstant.v5);
                 }
                 if (view.FindName("v6") is RadioButton v6)
                 {
-                    v6.Checked += (s, e) => mainVm.SetHybridMode(LoginConstant.v6);
+                    v6.Checked += (s, e) => mainVm.SetDialType(LoginConstant.v6);
                 }
             });
 

@@ -678,9 +678,9 @@ namespace LordaTix.ViewModels
             }
         }
 
-        public void SetHybridMode(string mode)
+        public void SetDialType(string dialType)
         {
-            _dialType = mode;
+            _dialType = dialType;
         }
 
         /// <summary>

@@ -187,7 +187,7 @@ namespace LordaTix.Views
         {
             if (sender is RadioButton radioButton && this.DataContext is MainWindowViewModel vm)
             {
-                vm.SetHybridMode((string)radioButton.Tag);
+                vm.SetDialType((string)radioButton.Tag);
             }
         }
 
