@@ -112,13 +112,13 @@ namespace LordaTix.ViewModels
             _timer.Tick += CheckNodeConnect;
 
             // 启动路由
-            OnPropertyChanged();
+            Initialize();
         }
 
         /// <summary>
         /// 路由器初始化
         /// </summary>
-        private async void OnPropertyChanged()
+        private async void Initialize()
         {
             try
             {
