@@ -686,7 +686,7 @@ namespace LordaTix.ViewModels
         /// <summary>
         /// 切换左侧菜单页面
         /// </summary>
-        public void EnableChange(int index)
+        public void ChangePage(int index)
         {
             mainWindowModel.PageIndex = index;
         }

@@ -155,7 +155,7 @@ namespace LordaTix.Views
         {
             if (this.DataContext is MainWindowViewModel vm)
             {
-                vm.EnableChange(SolraVoString.left_menu_index);
+                vm.ChangePage(SolraVoString.left_menu_index);
             }
         }
 
@@ -163,7 +163,7 @@ namespace LordaTix.Views
         {
             if (this.DataContext is MainWindowViewModel vm)
             {
-                vm.EnableChange(SolraVoString.left_autonomy_index);
+                vm.ChangePage(SolraVoString.left_autonomy_index);
             }
         }
 
@@ -171,7 +171,7 @@ namespace LordaTix.Views
         {
             if (this.DataContext is MainWindowViewModel vm)
             {
-                vm.EnableChange(SolraVoString.left_setting_index);
+                vm.ChangePage(SolraVoString.left_setting_index);
             }
         }
 
@@ -179,7 +179,7 @@ namespace LordaTix.Views
         {
             if (this.DataContext is MainWindowViewModel vm)
             {
-                vm.EnableChange(SolraVoString.left_update_index);
+                vm.ChangePage(SolraVoString.left_update_index);
             }
         }
 
