@@ -45,7 +45,7 @@ namespace LordaTix
             AppConfig appConfig = AppConfig.Instance;
             RegisterServices();
 
-            if (!IfAlreadyRun_(appConfig.MutexName, appConfig.MutexPropName))
+            if (!IsFirstInstance(appConfig.MutexName, appConfig.MutexPropName))
             {
                 this.Shutdown();
                 return;
@@ -188,16 +188,16 @@ namespace LordaTix
             new LoginView().Show();
         }
 
-        private bool IfAlreadyRun_(string mutex_Name, string mark_Name)
+        private bool IsFirstInstance(string mutexName, string markName)
         {
             try
             {
-                _mutex = new Mutex(true, mutex_Name, out bool isLaunched);
-                if (!isLaunched)
+                _mutex = new Mutex(true, mutexName, out bool createdNew);
+                if (!createdNew)
                 {
                     _mutex.Dispose();
                     _mutex = null;
-                    GetMainWindowProcess();
+                    ShowRunningInstance();
                     return false;
                 }
                 return true;
@@ -208,7 +208,7 @@ namespace LordaTix
             }
         }
 
-        private void GetMainWindowProcess()
+        private void ShowRunningInstance()
         {
             try
             {
