@@ -696,9 +696,8 @@ namespace LordaTix.ViewModels
         /// </summary>
         public async Task CloseWindow()
         {
-            var rasState = FindVpnExists();
             // 如果隧道还在连接则提示是否要关闭隧道
-            if (rasState)
+            if (FindVpnExists())
             {
                 if (MessageBox.Show("关闭窗口将会话隧道！确定要关闭软件？", "温馨提示", MessageBoxButton.YesNo,
                         MessageBoxImage.Question) == MessageBoxResult.No)
